@@ -1,0 +1,7 @@
+public enum MoveDirection
+{
+	LEFT = 0,
+	RIGHT,
+	TOP,
+	BOTTOM,
+}

@@ -1,0 +1,5 @@
+public enum TouchEndHandleType
+{
+	kTouchEndHandleTypeStill = 0,
+	kTouchEndHandleTypeBackToStart,
+}

@@ -1,0 +1,7 @@
+namespace UnityEngine.UI
+{
+	public interface IPage
+	{
+		void ShowPage(int index);
+	}
+}

@@ -299,9 +299,9 @@ public class EatController : MonoBehaviour
 		if (this.renderTex) {
 			Graphics.SetRenderTarget (this.renderTex);
 			Color cc = this.canvasColor;
-			// Alpha 0.1 is at or below the 0.1 counting threshold, so cleared pixels are not
-			// counted as food.
-			cc.a = 0.1f;
+			// Alpha 0 is below the 0.1 counting threshold, so cleared pixels are not counted as
+			// food (0.1 would be stored as 26/255, above it).
+			cc.a = 0f;
 			GL.Clear (true, true, cc);
 			RenderTexture.active = null;
 		}

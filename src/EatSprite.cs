@@ -64,8 +64,9 @@ public class EatSprite : MonoBehaviour
 			Debug.Log ("EatSpritePath:" + path + " not exist!");
 			return;
 		}
-		this._materialTex = new Texture2D (1, 1);
-		this._materialTex.LoadImage (File.ReadAllBytes (path));
+		this.eatTexure = new Texture2D (1, 1);
+		this.eatTexure.LoadImage (File.ReadAllBytes (path));
+		InitContent ();
 	}
 
 	public void SetEatTex (Texture2D tex)

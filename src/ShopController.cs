@@ -38,6 +38,7 @@ public class ShopController : MonoBehaviour
 		PluginManager.Instance.OnRestoreSuccessEvent += OnRestoreSuccess;
 		PluginManager.Instance.OnStartIapEvent += OnProductRequestBegin;
 		PluginManager.Instance.OnEndIapEvent += OnProductRequestEnd;
+		PluginManager.Instance.OnProductsNotReadyEvent += OnProductsNotReady;
 	}
 
 	void OnDisable()
@@ -47,6 +48,7 @@ public class ShopController : MonoBehaviour
 		PluginManager.Instance.OnRestoreSuccessEvent -= OnRestoreSuccess;
 		PluginManager.Instance.OnStartIapEvent -= OnProductRequestBegin;
 		PluginManager.Instance.OnEndIapEvent -= OnProductRequestEnd;
+		PluginManager.Instance.OnProductsNotReadyEvent -= OnProductsNotReady;
 	}
 
 	void OnDestroy()

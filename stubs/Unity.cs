@@ -57,7 +57,8 @@ namespace UnityEngine
 			return c;
 		}
 
-		public T GetComponent<T> () { return Component.all.Where (c => c.gameObject == this).OfType<T> ().FirstOrDefault (); }
+		internal IEnumerable<T> Components<T> () { return Component.all.Where (c => c.gameObject == this).OfType<T> (); }
+		public T GetComponent<T> () { return Components<T> ().FirstOrDefault (); }
 		internal IEnumerable<GameObject> Tree () { return new [] { this }.Concat (all.Where (g => g.transform.parent == transform).ToList ().SelectMany (g => g.Tree ())); }
 
 		internal GameObject Clone ()
@@ -100,12 +101,12 @@ namespace UnityEngine
 
 		public T GetComponent<T> () { return gameObject.GetComponent<T> (); }
 		public T GetComponentInChildren<T> () { return GetComponentsInChildren<T> ().FirstOrDefault (); }
-		public T[] GetComponentsInChildren<T> () { return gameObject.Tree ().Where (g => g.activeInHierarchy).SelectMany (g => all.Where (c => c.gameObject == g).OfType<T> ()).ToArray (); }
+		public T[] GetComponentsInChildren<T> () { return gameObject.Tree ().Where (g => g.activeInHierarchy).SelectMany (g => g.Components<T> ()).ToArray (); }
 
 		public void SendMessageUpwards (string methodName)
 		{
 			for (var t = transform; t; t = t.parent)
-				foreach (var m in all.OfType<MonoBehaviour> ().Where (m => m.gameObject == t.gameObject).ToList ())
+				foreach (var m in t.gameObject.Components<MonoBehaviour> ().ToList ())
 					m.Call (methodName);
 		}
 	}

@@ -261,7 +261,9 @@ public class EatController : MonoBehaviour
 		float time3 = Time.realtimeSinceStartup;
 
 		// Downscaling by 10 cuts the pixel loop a hundredfold; the count is a sample, not exact.
+		Texture2D fullTex = tex;
 		tex = ScaleTexture (tex, tex.width / 10, tex.height / 10);
+		Destroy (fullTex);
 		float time4 = Time.realtimeSinceStartup;
 
 		int count = 0;
@@ -272,6 +274,7 @@ public class EatController : MonoBehaviour
 				}
 			}
 		}
+		Destroy (tex);
 		float time5 = Time.realtimeSinceStartup;
 
 		// Only the first count sets the baseline, so later counts measure what has been eaten.

@@ -23,6 +23,7 @@ public class EatSprite : MonoBehaviour
 
 	private Texture2D _materialTex;
 	private byte[] _pixels;
+	private bool _penShapeScaled;
 	// Use this for initialization
 	void Start ()
 	{
@@ -36,7 +37,7 @@ public class EatSprite : MonoBehaviour
 			RaycastHit hit;
 			Ray ray = Camera.main.ScreenPointToRay (Input.mousePosition);
 
-			if (Physics.Raycast (ray, out hit)) {
+			if (this._materialTex && Physics.Raycast (ray, out hit)) {
 				// 将传入的hitPoint转化为UV
 				// 将WorldPoint转化为相对于transform的map坐标
 				Vector3 pixelUV = transform.InverseTransformPoint (hit.point);
@@ -111,8 +112,8 @@ public class EatSprite : MonoBehaviour
 				if (j < beginYY || j > endYY) {
 					break;
 				}
-				int beginI = endX - i;
-				int beginJ = endY - j;
+				int beginI = i - beginX;
+				int beginJ = j - beginY;
 				if (i > _materialTex.width) {
 					beginI -= i - _materialTex.width;
 				}
@@ -165,6 +166,9 @@ public class EatSprite : MonoBehaviour
 			Debug.Log ("no render component");
 			return;
 		}
+		if (_materialTex) {
+			Destroy (_materialTex);
+		}
 		// RGBA32 is required so the 4-byte layout of _pixels loads directly.
 		_materialTex = new Texture2D (eatTexure.width, eatTexure.height, TextureFormat.RGBA32, false);
 		_materialTex.wrapMode = TextureWrapMode.Clamp;
@@ -178,8 +182,9 @@ public class EatSprite : MonoBehaviour
 		// The baseline is taken right after ClearImage, before any bite.
 		_initNonAlphaPixelCount = getCurrentNonAlphaCount ();
 		// 缩放penTexture
-		if (penShapeScale < 1) {
+		if (penShapeScale < 1 && !_penShapeScaled) {
 			penShapeTex = ScaleTexture (penShapeTex, (int)(penShapeTex.width * penShapeScale), (int)(penShapeTex.height * penShapeScale));
+			_penShapeScaled = true;
 		}
 	}
 

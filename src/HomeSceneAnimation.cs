@@ -68,7 +68,7 @@ public class HomeSceneAnimation : MonoBehaviour
 
 	void FoodRandomJump()
 	{
-		int i = Random.Range (0, 2);
+		int i = Random.Range (0, 3);
 		var t = transform.Find ("food" + i);
 		if (t)
 		{

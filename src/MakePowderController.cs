@@ -56,7 +56,7 @@ public class MakePowderController : MonoBehaviour {
 		{
 			SpoonIn ();
 		}
-		else if (doneStepCount >= 3)
+		else if (doneStepCount == 3)
 		{
 			Invoke ("Next3StepActive", .5f);
 		}

@@ -67,7 +67,7 @@ public class SceneLoading2 : MonoBehaviour
 	public IEnumerator RemoveLoading()
 	{
 		yield return group.DOFade (0, tweenTime).SetDelay (.2f).WaitForCompletion ();
-		DOTween.To (() => PlayerPrefs.GetInt("audio",1), x => AudioListener.volume = x, PlayerPrefs.GetInt("audio",1), tweenTime);
+		DOTween.To (() => AudioListener.volume, x => AudioListener.volume = x, PlayerPrefs.GetInt("audio",1), tweenTime);
 		Destroy (gameObject);
 		if (OnRemoved != null)
 		{

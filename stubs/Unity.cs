@@ -255,8 +255,10 @@ namespace UnityEngine
 				Routines (true);
 				foreach (var d in doomed.Where (d => d.time <= Time.time).ToList ()) {
 					doomed.Remove (d);
-					if (d.obj)
-						Kill ((GameObject)d.obj);
+					if (d.obj is GameObject g && g)
+						Kill (g);
+					else if (d.obj is Texture t && Texture.live.Remove (t))
+						t.destroyed = true;
 				}
 			}
 		}
@@ -516,6 +518,7 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
+		internal static HashSet<Texture> live = new HashSet<Texture> ();
 		internal Color32[] pixels;
 		public int width, height;
 		public TextureWrapMode wrapMode;
@@ -524,6 +527,7 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
+			live.Add (this);
 			pixels = Enumerable.Repeat (new Color32 (fill, fill, fill, fill), width * height).ToArray ();
 		}
 

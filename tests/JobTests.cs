@@ -64,9 +64,12 @@ public class JobTests
 		Program.Do ("tap 335 180");
 		EventSystem.current.currentSelectedGameObject = null;
 		Assert.Equal (2, Count (output.ToString (), "sound Sound/eat"));
+		// Each completion check frees the textures it reads the canvas into.
+		int textures = Texture.live.Count;
 		foreach (var line in (Bites + Bites).Split ('\n'))
 			Program.Do (line);
 		Assert.Equal (1, Count (output.ToString (), "sound Sound/cheer_star"));
+		Assert.Equal (textures, Texture.live.Count);
 	}
 
 	[Fact]
@@ -131,10 +134,10 @@ public class JobTests
 		Assert.Contains ("sound Sound/ingredients_fly_in\nlogo animator trigger LogoIn\nsound Sound/ingredients_fly_in", log);
 		Assert.Equal (1, AudioManager.Instance.volume);
 		Assert.Equal (0, PlayerPrefs.GetInt ("audio", 1));
-		Transform food0 = GameObject.Find ("food0").transform, food1 = GameObject.Find ("food1").transform;
-		Assert.True (food0.position.y > -1 || food1.position.y > -1.2f);
+		Transform food0 = GameObject.Find ("food0").transform, food1 = GameObject.Find ("food1").transform, food2 = GameObject.Find ("food2").transform;
+		Assert.True (food0.position.y > -1 || food1.position.y > -1.2f || food2.position.y > -1);
 		Program.Do ("wait 1");
-		Assert.Equal ("(-2.00, -1.00, 0.00) (-0.00, -1.20, 0.00)", food0.position + " " + food1.position);
+		Assert.Equal ("(-2.00, -1.00, 0.00) (-0.00, -1.20, 0.00) (2.00, -1.00, 0.00)", food0.position + " " + food1.position + " " + food2.position);
 	}
 
 	[Fact]

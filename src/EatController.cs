@@ -173,8 +173,8 @@ public class EatController : MonoBehaviour
 		GL.LoadPixelMatrix (0, rndTex.width, rndTex.height, 0);
 		RenderTexture.active = rndTex;
 
-		float w = tex.width * 1;
-		float h = tex.height * 1;
+		float w = tex.width;
+		float h = tex.height;
 		Rect rect = new Rect (newPos.x - w * 0.5f, newPos.y - h * 0.5f, w, h);
 
 		Graphics.DrawTexture (rect, tex, mat);
@@ -250,21 +250,16 @@ public class EatController : MonoBehaviour
 		// ReadPixels must run after rendering finishes, hence waiting for frame end.
 		yield return new WaitForEndOfFrame ();
 
-		float time1 = Time.realtimeSinceStartup;
-
 		Texture2D tex = new Texture2D (renderTex.width, renderTex.height, TextureFormat.ARGB32, false);
-		float time2 = Time.realtimeSinceStartup;
 		yield return new WaitForEndOfFrame ();
 		RenderTexture.active = renderTex;
 		tex.ReadPixels (new Rect (0, 0, tex.width, tex.height), 0, 0);
 		RenderTexture.active = null;
-		float time3 = Time.realtimeSinceStartup;
 
 		// Downscaling by 10 cuts the pixel loop a hundredfold; the count is a sample, not exact.
 		Texture2D fullTex = tex;
 		tex = ScaleTexture (tex, tex.width / 10, tex.height / 10);
 		Destroy (fullTex);
-		float time4 = Time.realtimeSinceStartup;
 
 		int count = 0;
 		for (int i = 0; i < tex.width; i++) {
@@ -275,7 +270,6 @@ public class EatController : MonoBehaviour
 			}
 		}
 		Destroy (tex);
-		float time5 = Time.realtimeSinceStartup;
 
 		// Only the first count sets the baseline, so later counts measure what has been eaten.
 		if (_initNonAlpha == 0) {
@@ -289,7 +283,7 @@ public class EatController : MonoBehaviour
 		Texture2D result = new Texture2D (targetWidth, targetHeight, source.format, false);
 		for (int i = 0; i < result.height; ++i) {
 			for (int j = 0; j < result.width; ++j) {
-				Color newColor = source.GetPixelBilinear ((float)j / (float)result.width, (float)i / (float)result.height);
+				Color newColor = source.GetPixelBilinear ((float)j / result.width, (float)i / result.height);
 				result.SetPixel (j, i, newColor);
 			}
 		}

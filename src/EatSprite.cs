@@ -98,33 +98,33 @@ public class EatSprite : MonoBehaviour
 		int beginY = Mathf.FloorToInt (y * _materialTex.height - (penShapeTex.height / 2));
 		int endX = beginX + penShapeTex.width;
 		int endY = beginY + penShapeTex.height;
-		float beginXY = 0;
-		float endXY = _materialTex.width - 1;
-		float beginYY = -penShapeTex.height / 2;
-		float endYY = _materialTex.height - 1;
+		float minX = 0;
+		float maxX = _materialTex.width - 1;
+		float minY = -penShapeTex.height / 2;
+		float maxY = _materialTex.height - 1;
 
 		Color32[] penTexPixels = penShapeTex.GetPixels32 ();
 		for (int i = beginX; i < endX; i++) {
-			if (i < beginXY || i > endXY) {
+			if (i < minX || i > maxX) {
 				continue;
 			}
 			for (int j = beginY; j < endY; j++) {
-				if (j < beginYY || j > endYY) {
+				if (j < minY || j > maxY) {
 					break;
 				}
-				int beginI = i - beginX;
-				int beginJ = j - beginY;
+				int penX = i - beginX;
+				int penY = j - beginY;
 				if (i > _materialTex.width) {
-					beginI -= i - _materialTex.width;
+					penX -= i - _materialTex.width;
 				}
 				if (j > _materialTex.height) {
-					beginJ -= j - _materialTex.height;
+					penY -= j - _materialTex.height;
 				}
 				int currentIndex = j * _materialTex.width + i;
 				if (currentIndex <= -1 || currentIndex >= _materialTex.height * _materialTex.width) {
 					continue;
 				}
-				int penTexIndex = beginJ * penShapeTex.width + beginI;
+				int penTexIndex = penY * penShapeTex.width + penX;
 				if (penTexIndex <= -1 || penTexIndex >= penTexPixels.Length) {
 					continue;
 				}
@@ -134,12 +134,11 @@ public class EatSprite : MonoBehaviour
 				if (penPixel.a > 0) {
 					// _pixels holds four bytes per pixel in RGBA order, so +3 is alpha.
 					currentIndex *= 4;
-					byte tempByte = 255;
-					byte tempPixel = (byte)(tempByte - penPixel.a);
+					byte alpha = (byte)(255 - penPixel.a);
 					// Alpha is only ever lowered, so biting the same spot twice never restores
 					// pixels.
-					if (tempPixel < _pixels [currentIndex + 3]) {
-						_pixels [currentIndex + 3] = tempPixel;
+					if (alpha < _pixels [currentIndex + 3]) {
+						_pixels [currentIndex + 3] = alpha;
 					}
 				}
 			}
@@ -176,8 +175,7 @@ public class EatSprite : MonoBehaviour
 		currentRender.material.mainTexture = _materialTex;
 		Debug.Log (",length2:" + _materialTex.GetRawTextureData ().Length);
 		//创建byte[]
-		int _byteCount = eatTexure.width * eatTexure.height * 4;
-		_pixels = new byte[_byteCount];
+		_pixels = new byte[eatTexure.width * eatTexure.height * 4];
 		ClearImage ();
 		// The baseline is taken right after ClearImage, before any bite.
 		_initNonAlphaPixelCount = getCurrentNonAlphaCount ();
@@ -190,16 +188,16 @@ public class EatSprite : MonoBehaviour
 
 	public void ClearImage ()
 	{
-		int _byteIndex = 0;//byte数组的下标
+		int byteIndex = 0;//byte数组的下标
 		for (int y = 0; y < this._materialTex.height; y++) {
 			for (int x = 0; x < this._materialTex.width; x++) {
 				Color32 sourcePixel = eatTexure.GetPixel (x, y);
 				// grayFactor below 1 darkens the colour channels; alpha is copied unchanged.
-				_pixels [_byteIndex] = (byte)(sourcePixel.r * this.grayFactor);
-				_pixels [_byteIndex + 1] = (byte)(sourcePixel.g * this.grayFactor);
-				_pixels [_byteIndex + 2] = (byte)(sourcePixel.b * this.grayFactor);
-				_pixels [_byteIndex + 3] = sourcePixel.a;
-				_byteIndex += 4;
+				_pixels [byteIndex] = (byte)(sourcePixel.r * this.grayFactor);
+				_pixels [byteIndex + 1] = (byte)(sourcePixel.g * this.grayFactor);
+				_pixels [byteIndex + 2] = (byte)(sourcePixel.b * this.grayFactor);
+				_pixels [byteIndex + 3] = sourcePixel.a;
+				byteIndex += 4;
 			}
 		}
 		_materialTex.LoadRawTextureData (this._pixels);
@@ -209,9 +207,9 @@ public class EatSprite : MonoBehaviour
 	int getCurrentNonAlphaCount ()
 	{
 		int count = 0;
-		for (int y = 0; y < this._materialTex.width; y++) {
-			for (int x = 0; x < this._materialTex.height; x++) {
-				if (_materialTex.GetPixel (y, x).a > 0) {
+		for (int x = 0; x < this._materialTex.width; x++) {
+			for (int y = 0; y < this._materialTex.height; y++) {
+				if (_materialTex.GetPixel (x, y).a > 0) {
 					count++;
 				}
 			}

@@ -27,7 +27,7 @@ public class EatLayerController : MonoBehaviour
 	{
 		_eatDone = false;
 		_drinkDone = false;
-		int drink = System.Int32.Parse (GlobalDataManager.GetData ("drink", "-1"));
+		int drink = int.Parse (GlobalDataManager.GetData ("drink", "-1"));
 		// A stored drink of -1 (the default) means none was chosen, so drinking counts as done.
 		if (drink < 0) {
 			_drinkDone = true;
@@ -56,7 +56,7 @@ public class EatLayerController : MonoBehaviour
 			canvas.transform.localScale.x + "GameLayer scalex:" +
 			transform.localScale.x);
 		}
-		int sideDish = System.Int32.Parse (GlobalDataManager.GetData ("side-dish", "-1"));
+		int sideDish = int.Parse (GlobalDataManager.GetData ("side-dish", "-1"));
 		if (sideDish >= 0) {
 			Transform content = sideDishTransform.Find ("content");
 			if (content) {
@@ -66,7 +66,7 @@ public class EatLayerController : MonoBehaviour
 			ActiveGameObject (sideDishTransform.gameObject, delay);
 			delay += 0.5f;
 		}
-		int sauce = System.Int32.Parse (GlobalDataManager.GetData ("sauce", "-1"));
+		int sauce = int.Parse (GlobalDataManager.GetData ("sauce", "-1"));
 		if (sauce >= 0) {
 			Transform content = sauceTransform.Find ("content");
 			if (content) {
@@ -76,7 +76,7 @@ public class EatLayerController : MonoBehaviour
 			ActiveGameObject (sauceTransform.gameObject, delay);
 			delay += 0.5f;
 		}
-		int drink = System.Int32.Parse (GlobalDataManager.GetData ("drink", "-1"));
+		int drink = int.Parse (GlobalDataManager.GetData ("drink", "-1"));
 		if (drink >= 0) {
 			_drinkDone = false;
 			Transform content = drinkTransform.Find ("content");
@@ -89,12 +89,11 @@ public class EatLayerController : MonoBehaviour
 			ActiveGameObject (drinkTransform.gameObject, delay);
 			delay += 0.5f;
 		}
-		int plate = System.Int32.Parse (GlobalDataManager.GetData ("plate", "-1"));
+		int plate = int.Parse (GlobalDataManager.GetData ("plate", "-1"));
 		if (plate >= 0) {
 			string imagePath = FileUtil.streamingAssetPath + "Decoration/" + "plate/" + "plate" + plate + ".png";
 			StartCoroutine (LoadTextureForSprite (imagePath, plateTransform.GetComponent<SpriteRenderer> (), new Vector2 (0.5f, 0.5f)));
 		}
-		DG.Tweening.DOTweenPath dotweenPath = plateTransform.GetComponent<DOTweenPath> ();
 		Transform foodContent = plateTransform.Find ("content");
 		if (foodContent) {
 			string imagePath = FileUtil.streamingAssetPath + "Decoration/" + GlobalDataManager.getFoodName () + "0.png";
@@ -171,8 +170,8 @@ public class EatLayerController : MonoBehaviour
 		if (www.isDone) {
 			// The loaded texture is not readable from script, so sprites made here cannot be
 			// pixel-counted directly.
-			Texture2D m_texture = www.textureNonReadable;
-			sr.sprite = Sprite.Create (m_texture, new Rect (0, 0, m_texture.width, m_texture.height), pivot);
+			Texture2D texture = www.textureNonReadable;
+			sr.sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), pivot);
 			sr.sprite.name = "name";
 		}
 		if (null != callBack) {

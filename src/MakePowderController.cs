@@ -45,7 +45,7 @@ public class MakePowderController : MonoBehaviour {
 	{
 		MilkEnable ();
 		SaltEnable ();
-		SugarEnalbe ();
+		SugarEnable ();
 	}
 
 	void PourDone(Transform tr)
@@ -104,7 +104,7 @@ public class MakePowderController : MonoBehaviour {
 		EnableDragAndAddDoneEvent (salt);
 	}
 
-	void SugarEnalbe()
+	void SugarEnable()
 	{
 		EnableDragAndAddDoneEvent (sugar);
 	}
